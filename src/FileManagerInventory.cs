@@ -33,13 +33,12 @@ public class FileManagerInventory : MonoBehaviour
     {
 		if(loadedFiles.Length > 0)
 		{
-			// The shown name is the text after the last backslash, so it is the file name only
-			// where paths use backslashes.
-			int movieIndex = tvPlayer.LoadMovie(loadedFiles[0].Substring(loadedFiles[0].LastIndexOf('\\') +1), loadedFiles[0],vPlayer.length);
+			// The shown name is the file name.
+			int movieIndex = tvPlayer.LoadMovie(System.IO.Path.GetFileName(loadedFiles[0]), loadedFiles[0],vPlayer.length);
 			loadedFiles = loadedFiles.AsSpan(1,loadedFiles.Length-1).ToArray();
-			tvPlayer.SavieMovies();
 			// Dropdown entry 0 is "Not in a Series", so entry n stands for series n-1.
 			if (tvPlayer.seriesDropdown.value > 0) tvPlayer.series[tvPlayer.seriesDropdown.value-1].AddMovie(movieIndex);
+			tvPlayer.SavieMovies();
 		}
 		vPlayer.Stop();
 		if (loadedFiles.Length > 0)

@@ -32,7 +32,7 @@ public class FileManagerTest : MonoBehaviour
 		// prepared, so the library grows one file at a time.
 		if(loadedFiles.Length > 0)
 		{
-			tvPlayer.LoadMovie(loadedFiles[0].Substring(loadedFiles[0].LastIndexOf('\\') +1), loadedFiles[0],vPlayer.length);
+			tvPlayer.LoadMovie(System.IO.Path.GetFileName(loadedFiles[0]), loadedFiles[0],vPlayer.length);
 			loadedFiles = loadedFiles.AsSpan(1,loadedFiles.Length-1).ToArray();
 			tvPlayer.SavieMovies();
 			// Reloaded per file, so every movie shows up in the pick list as soon as it is added.

@@ -79,8 +79,8 @@ public class InventoryTV : TVAbstract
             {
                 // Keeps the series' current-episode pointer on the same episode once an earlier or
                 // current entry is removed. Example: index 2, movie at position 1 is removed,
-                // index becomes 1.
-                if(series[currentSeries].index >= series[currentSeries].seriesMovieIndex.IndexOf(mov))
+                // index becomes 1. A pointer at the first entry stays there.
+                if(series[currentSeries].index > 0 && series[currentSeries].index >= series[currentSeries].seriesMovieIndex.IndexOf(mov))
                 {
                     series[currentSeries].index--;
                 }
@@ -142,7 +142,7 @@ public class InventoryTV : TVAbstract
 							int currentSeries = SeriesMovieIsIn(movie);
 							if(currentSeries >= 0)
 							{
-								if(series[currentSeries].index >= series[currentSeries].seriesMovieIndex.IndexOf(movie))
+								if(series[currentSeries].index > 0 && series[currentSeries].index >= series[currentSeries].seriesMovieIndex.IndexOf(movie))
 								{
 									series[currentSeries].index--;
 								}

@@ -65,7 +65,7 @@ public class MovieContainer : MonoBehaviour, IPointerClickHandler
 
             // The s- prefix marks a series; AddMovieToSeries only accepts input without a dash, so
             // a series cannot be added to a series.
-            if (selected > addshowing.tv.seriesSchedule.startTimes.Count - 1 && selected > 0)
+            if (selected > addshowing.tv.seriesSchedule.startTimes.Count - 1)
             {
                 addshowing.indexField.text = movieIndex.ToString();
             }

@@ -79,7 +79,7 @@ public class MovieInventoryContainer : MonoBehaviour, IPointerClickHandler
             if (Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl))
             {
                 Debug.Log("inside");
-                int indx = tv.SeriesMovieIsIn(index);
+                int indx = tv.SeriesMovieIsIn(movieIndex);
                 foreach (int ind in tv.series[indx].seriesMovieIndex)
                 {
                     tv.SetVolume(value, ind);

@@ -64,6 +64,8 @@ public class SeriesInventory : MonoBehaviour
     {
         int movieIndx = SeriesContainer.selection;
         player.series[index].seriesMovieIndex.RemoveAt(movieIndx);
+        // Past the end, the current episode wraps round to the first, as TVSeries.Index does.
+        if (player.series[index].index >= player.series[index].seriesMovieIndex.Count) player.series[index].index = 0;
         player.SaveSeries(index);
         player.SaveSeriesSchedule();
         player.addShowing.ReloadInventory();

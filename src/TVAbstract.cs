@@ -105,8 +105,8 @@ public abstract class TVAbstract : MonoBehaviour
     /// <summary>
     /// Works out which episode position plays at the given time: the stored position plus one for
     /// each scheduled showing already before that time, wrapped round the episode count. Example:
-    /// position 2, three earlier showings, 4 episodes gives 5, wrapped to 1. With no episodes the
-    /// loop never ends.
+    /// position 2, three earlier showings, 4 episodes gives 5, wrapped to 1. With no episodes it
+    /// throws, so nothing is scheduled.
     /// </summary>
     public int ReturnSeriesIndex(int ser, DateTime time)
     {
@@ -119,10 +119,7 @@ public abstract class TVAbstract : MonoBehaviour
             }
         }
 
-        while (i >= series[ser].seriesMovieIndex.Count)
-        {
-            i -= series[ser].seriesMovieIndex.Count;
-        }
+        i %= series[ser].seriesMovieIndex.Count;
 
         return i;
     }
@@ -163,10 +160,17 @@ public abstract class TVAbstract : MonoBehaviour
 
     public virtual void RemoveMovie(int removeIndex)
     {
-        // Same shift as for series: all movie files are rewritten and the old last file deleted.
-        // Movie ids stored in series lists are not renumbered here.
+        // Same shift as for series: all movie files are rewritten and the old last file deleted,
+        // and the later movie ids stored in series lists move down one.
         schedule.startTimes.RemoveAt(removeIndex);
         movies.Remove(movies[removeIndex]);
+        foreach (TVSeries s in series)
+        {
+            for (int k = 0; k < s.seriesMovieIndex.Count; k++)
+            {
+                if (s.seriesMovieIndex[k] > removeIndex) s.seriesMovieIndex[k]--;
+            }
+        }
         SavieMovies();
         RemoveMovieFile(movies.Count);
         SaveSchedule();
@@ -373,13 +377,12 @@ public abstract class TVAbstract : MonoBehaviour
 
     public virtual void SetVolume(float volume,int index)
     {
-        // Index 0 is never changed, neither for the live player nor on disk.
-        if (movieIndex == index && index>0)
+        if (movieIndex == index && index>=0)
         {
             videoPlayer.SetDirectAudioVolume(0, volume);
         }
 
-        if (index > 0)
+        if (index >= 0)
         {
             movies[index].volume = volume;
             SaveMovie(index);

@@ -103,9 +103,8 @@ public class TwitchStream : TwitchAbstract
                 {
                     canCommand = false;
                     string answer = "";
-                    // The count <= id + 10 bound means higher start ids produce longer lists;
-                    // series movies are skipped and not counted.
-                    for (int i = id; i < player.movies.Count && count <= id + 10 && i >= 0; i++)
+                    // Series movies are skipped and not counted.
+                    for (int i = id; i < player.movies.Count && count <= 10 && i >= 0; i++)
                     {
                         if (!player.MovieInSeries(i))
                         {

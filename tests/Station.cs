@@ -25,6 +25,21 @@ public abstract class Station : IDisposable
 
     protected static string Clip(string name) => Path.Combine(AppContext.BaseDirectory, "data", name);
 
+    /// <summary>
+    /// A library saved before the start: film i is the clip named i-th, its length taken from its name.
+    /// </summary>
+    protected static void Films(params string[] clips)
+    {
+        for (int i = 0; i < clips.Length; i++)
+        {
+            mData film = new mData { movieName = clips[i], url = Clip(clips[i]), volume = 1, duration = double.Parse(clips[i][4..^4]) };
+            File.WriteAllText("Movie Data/mdata" + i + ".txt", JsonUtility.ToJson(film));
+        }
+    }
+
+    protected static void Series(int index, string name, int current, params int[] films) =>
+        File.WriteAllText("Movie Data/s-" + index.ToString("0000") + ".txt", name + "\r" + current + "\r" + string.Join(",", films));
+
     protected static string Data(string file) => File.ReadAllText(Path.Combine("Movie Data", file));
 
     /// <summary>
@@ -33,6 +48,11 @@ public abstract class Station : IDisposable
     protected static void Run(params string[] lines) => Host.Run(new StringReader(string.Join("\n", lines)), 0.1f);
 
     protected static string Show(string path) => Host.Show(path);
+
+    /// <summary>
+    /// The start: Program builds the scenes and loads scene 0.
+    /// </summary>
+    protected static void Start() => Program.Setup();
 
     public void Dispose()
     {
