@@ -448,7 +448,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: the host's command, scene loads, Start, Update, coroutines, then destruction.
+        /// One frame: scene loads, Start, the host's command (as the event system's Update would),
+        /// Update, coroutines, then destruction.
         /// </summary>
         public static void Frame(float deltaTime, Action command = null)
         {
@@ -456,7 +457,6 @@ namespace UnityEngine
             time += deltaTime;
             Time.deltaTime = deltaTime;
             Input.BeginFrame();
-            if (command != null) Safely(command);
             foreach (SceneState s in toLoad.ToList())
             {
                 toLoad.Remove(s);
@@ -470,6 +470,7 @@ namespace UnityEngine
                     b.Message("Start");
                 }
             }
+            if (command != null) Safely(command);
             foreach (Behaviour b in live.ToList())
             {
                 if (b.isLive && (b.started || b is not MonoBehaviour) && !toDestroy.Contains(b.gameObject)) b.OnFrame();
