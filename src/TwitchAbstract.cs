@@ -59,7 +59,8 @@ public abstract class TwitchAbstract : MonoBehaviour
             string[] s = File.ReadAllText("auth.txt").Split('@');
             username = s[1];
             roomname = s[2];
-            client = new TcpClient("irc.twitch.tv", 6667);
+            string[] server = (Environment.GetEnvironmentVariable("TWITCH_IRC") ?? "irc.twitch.tv:6667").Split(':');
+            client = new TcpClient(server[0], int.Parse(server[1]));
             reader = new StreamReader(client.GetStream());
             writer = new StreamWriter(client.GetStream());
             writer.WriteLine("PASS oauth:" + s[3]);
@@ -72,14 +73,16 @@ public abstract class TwitchAbstract : MonoBehaviour
     }
     IEnumerator ReadStream()
     {
+        // The next line is read in the background, so the main thread never stalls waiting for
+        // one (Peek waits on this runtime); at most one line is handled per frame.
+        System.Threading.Tasks.Task<string> next = reader.ReadLineAsync();
         while (client.Connected)
         {
             connected = true;
-            // Checks for buffered data first so ReadLine is not called with nothing to read, which
-            // would stall the main thread; at most one line is handled per frame.
-            if (client.Available > 0 || reader.Peek() >= 0)
+            if (next.IsCompleted && next.Result != null)
             {
-                string line = reader.ReadLine();
+                string line = next.Result;
+                next = reader.ReadLineAsync();
                 ProcessLine(line);
             }
             yield return null;

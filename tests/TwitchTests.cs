@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using TwitchIrc;
+using Xunit;
+
+public class TwitchTests : Station
+{
+    readonly BlockingCollection<string> heard = new BlockingCollection<string>();
+
+    /// <summary>
+    /// The bot's next line in the channel, running frames while it comes.
+    /// </summary>
+    string FromBot()
+    {
+        for (int i = 0; i < 400; i++)
+        {
+            if (heard.TryTake(out string line, 5) && line.StartsWith(":tvbot!")) return line;
+            Run("wait 0.1");
+        }
+        return null;
+    }
+
+    [Fact]
+    public void ViewersGetHelpListsAndPlaysAndWaitBetweenCommands()
+    {
+        Films(Enumerable.Range(0, 15).Select(i => i == 1 ? "clip90.mp4" : "clip5.mp4").ToArray());
+        File.WriteAllText("auth.txt", "tvbot@owner@tv@x");
+        using ChatServer server = new ChatServer(0, TextWriter.Null);
+        Environment.SetEnvironmentVariable("TWITCH_IRC", "127.0.0.1:" + server.Port);
+        using TcpClient viewer = new TcpClient("127.0.0.1", server.Port);
+        StreamWriter say = new StreamWriter(viewer.GetStream()) { AutoFlush = true };
+        StreamReader listen = new StreamReader(viewer.GetStream());
+        new Thread(() => { for (string l; (l = listen.ReadLine()) != null;) heard.Add(l); }) { IsBackground = true }.Start();
+        say.WriteLine("NICK viewer\nJOIN #tv");
+        Start();
+
+        Assert.EndsWith("PRIVMSG #tv :Hello from the TV! Type !help for the commands.", FromBot());
+        say.WriteLine("PRIVMSG #tv :!list 2");
+        string list = FromBot();
+        Assert.Contains("(ID: 2) clip5.mp4 - (ID: 3)", list);
+        Assert.Contains("(ID: 12) clip5.mp4 - ", list);
+        Assert.DoesNotContain("(ID: 13)", list);
+
+        say.WriteLine("PRIVMSG #tv :!play 1\nPRIVMSG #tv :!help");
+        Run("wait 1");
+        Thread.Sleep(200);
+        Run("wait 1");
+        Assert.Null(FromBotNow());
+        Assert.EndsWith("stopped\n", Show("TV"));
+
+        Run("wait 10");
+        say.WriteLine("PRIVMSG #tv :!play 1");
+        for (int i = 0; i < 100 && !Show("TV").EndsWith("clip90.mp4 volume 1 playing\n"); i++) Run("wait 0.1");
+        Assert.EndsWith("clip90.mp4 volume 1 playing\n", Show("TV"));
+        Environment.SetEnvironmentVariable("TWITCH_IRC", null);
+    }
+
+    string FromBotNow() => heard.TryTake(out string line, 100) ? line : null;
+}
