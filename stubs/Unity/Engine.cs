@@ -152,7 +152,7 @@ namespace UnityEngine
                 Debug.Log("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            Coroutine run = new Coroutine(this, routine);
+            Coroutine run = new Coroutine(routine);
             coroutines.Add(run);
             run.Step();
             return run;
@@ -176,16 +176,11 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly MonoBehaviour owner;
         internal bool done;
         long resumeFrame;
         double resumeTime;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            this.owner = owner;
-            stack.Push(routine);
-        }
+        internal Coroutine(IEnumerator routine) => stack.Push(routine);
 
         internal bool Due => !done && Engine.frame >= resumeFrame && Engine.time >= resumeTime;
 
@@ -269,13 +264,11 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        internal override void OnFrame() { }
     }
 
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float time => (float)Engine.time;
     }
 
     public static class Application

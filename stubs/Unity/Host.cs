@@ -138,13 +138,18 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// The root objects of the loaded scenes in load order, then those kept across loads.
+        /// </summary>
+        static System.Collections.Generic.IEnumerable<GameObject> Roots() => Engine.scenes.Where(s => s.loaded).Append(Engine.kept).SelectMany(s => s.roots);
+
+        /// <summary>
         /// Object names from a root, split by '/'; a number picks a child by its index.
         /// </summary>
         public static GameObject Find(string path)
         {
             if (string.IsNullOrEmpty(path)) return null;
             string[] names = path.Split('/');
-            GameObject go = Engine.scenes.Where(s => s.loaded).Append(Engine.kept).SelectMany(s => s.roots).FirstOrDefault(r => r.name == names[0]);
+            GameObject go = Roots().FirstOrDefault(r => r.name == names[0]);
             foreach (string name in names.Skip(1))
             {
                 if (go == null) return null;
@@ -162,7 +167,7 @@ namespace UnityEngine
             StringBuilder text = new StringBuilder();
             if (path == null)
             {
-                foreach (GameObject root in Engine.scenes.Where(s => s.loaded).Append(Engine.kept).SelectMany(s => s.roots)) Show(root, "", text);
+                foreach (GameObject root in Roots()) Show(root, "", text);
             }
             else if (Find(path) is not GameObject go) text.AppendLine("No such object: " + path);
             else if (!go.activeInHierarchy) text.AppendLine("Not shown: " + path);

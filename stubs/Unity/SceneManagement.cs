@@ -17,7 +17,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => state?.name;
         public int buildIndex => state?.buildIndex ?? -1;
-        public bool isLoaded => state?.loaded ?? false;
     }
 
     public static class SceneManager

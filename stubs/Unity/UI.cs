@@ -78,7 +78,6 @@ namespace UnityEngine.UI
     public class Slider : Behaviour
     {
         float current;
-        public float minValue = 0, maxValue = 1;
         public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 
         public float value { get => current; set => Set(value, true); }
@@ -87,7 +86,7 @@ namespace UnityEngine.UI
 
         void Set(float input, bool notify)
         {
-            input = Math.Clamp(input, minValue, maxValue);
+            input = Math.Clamp(input, 0, 1);
             if (current == input) return;
             current = input;
             if (notify) onValueChanged.Invoke(current);
