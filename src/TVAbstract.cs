@@ -27,8 +27,8 @@ public abstract class TVAbstract : MonoBehaviour
 
     public int LoadMovie(string mname,string mpath, double duration)
     {
-        // A .mpeg4 file is renamed on disk to .mp4 before it is stored, so the stored url always
-        // points at the renamed file.
+        // A .mpeg4 file is renamed on disk to .mp4 before it is stored, so the stored url and name
+        // always follow the renamed file.
         if (mpath.EndsWith(".mpeg4"))
         {
             string newMPath = mpath.Substring(0, mpath.LastIndexOf(".")) + ".mp4";
@@ -36,6 +36,7 @@ public abstract class TVAbstract : MonoBehaviour
 
             System.IO.File.Move(mpath, newMPath);
             mpath = newMPath;
+            mname = newMName;
         }
 
 

@@ -51,5 +51,9 @@ public class GuideTests : Station
         Assert.Contains("\"duration\":90}", Data("mdata1.txt"));
         Assert.Contains("1 Name \"clip90.mp4\"", Show("RPanel/Picks"));
         Assert.Contains("\"1) clip90.mp4\"", Show("Menu"));
+
+        System.IO.File.Copy(Clip("clip5.mp4"), "d.mpeg4");
+        Run("click Loader/Load", "pick d.mpeg4", "wait 1");
+        Assert.Contains("\"movieName\":\"d.mp4\"", Data("mdata2.txt"));
     }
 }
