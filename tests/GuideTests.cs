@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -52,7 +53,7 @@ public class GuideTests : Station
         Assert.Contains("1 Name \"clip90.mp4\"", Show("RPanel/Picks"));
         Assert.Contains("\"1) clip90.mp4\"", Show("Menu"));
 
-        System.IO.File.Copy(Clip("clip5.mp4"), "d.mpeg4");
+        File.Copy(Clip("clip5.mp4"), "d.mpeg4");
         Run("click Loader/Load", "pick d.mpeg4", "wait 1");
         Assert.Contains("\"movieName\":\"d.mp4\"", Data("mdata2.txt"));
     }
