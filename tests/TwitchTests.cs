@@ -27,6 +27,9 @@ public class TwitchTests : Station
     [Fact]
     public void ViewersGetHelpListsAndPlaysAndWaitBetweenCommands()
     {
+        // The bot's reads finish on the thread pool, which this thread and the test host keep
+        // busy; without spare threads a line can wait most of a second, many frames here.
+        ThreadPool.SetMinThreads(8, 8);
         Films(Enumerable.Range(0, 15).Select(i => i == 1 ? "clip90.mp4" : "clip5.mp4").ToArray());
         File.WriteAllText("auth.txt", "tvbot@owner@tv@x");
         using ChatServer server = new ChatServer(0, TextWriter.Null);
@@ -34,7 +37,14 @@ public class TwitchTests : Station
         using TcpClient viewer = new TcpClient("127.0.0.1", server.Port);
         StreamWriter say = new StreamWriter(viewer.GetStream()) { AutoFlush = true };
         StreamReader listen = new StreamReader(viewer.GetStream());
-        new Thread(() => { for (string l; (l = listen.ReadLine()) != null;) heard.Add(l); }) { IsBackground = true }.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                for (string l; (l = listen.ReadLine()) != null;) heard.Add(l);
+            }
+            catch (IOException) { }
+        }) { IsBackground = true }.Start();
         say.WriteLine("NICK viewer\nJOIN #tv");
         Start();
 
@@ -54,7 +64,11 @@ public class TwitchTests : Station
 
         Run("wait 10");
         say.WriteLine("PRIVMSG #tv :!play 1");
-        for (int i = 0; i < 100 && !Show("TV").EndsWith("clip90.mp4 volume 1 playing\n"); i++) Run("wait 0.1");
+        for (int i = 0; i < 100 && !Show("TV").EndsWith("clip90.mp4 volume 1 playing\n"); i++)
+        {
+            Thread.Sleep(20);
+            Run("wait 0.1");
+        }
         Assert.EndsWith("clip90.mp4 volume 1 playing\n", Show("TV"));
         Environment.SetEnvironmentVariable("TWITCH_IRC", null);
     }
