@@ -11,7 +11,7 @@ public class ControlTests : Station
         Run("wait 0.5", "type LPanel/Hour 1", "press Space", "wait 0.1");
         Assert.StartsWith("LPanel", Show("LPanel"));
         Assert.Equal("Not shown: RPanel\n", Show("RPanel"));
-        Assert.NotEqual("1", Host.Find("LPanel/Hour").GetComponent<TMPro.TMP_InputField>().text);
+        Assert.NotEqual("1", Field("Hour"));
 
         Run("press O", "wait 0.1");
         Assert.StartsWith("RPanel", Show("RPanel"));

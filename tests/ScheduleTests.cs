@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using TMPro;
-using UnityEngine;
 using Xunit;
 
 public class ScheduleTests : Station
@@ -13,8 +11,6 @@ public class ScheduleTests : Station
         "type LPanel/Year " + day.Year, "type LPanel/Month " + day.Month, "type LPanel/Day " + day.Day,
         "type LPanel/Hour " + hour, "type LPanel/Minute 0", "type LPanel/Second 0"
     };
-
-    static string Field(string name) => Host.Find("LPanel/" + name).GetComponent<TMP_InputField>().text;
 
     static long At(int hour) => new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, hour, 0, 0).ToBinary();
 

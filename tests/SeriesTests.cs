@@ -1,6 +1,4 @@
 using System.IO;
-using TMPro;
-using UnityEngine;
 using Xunit;
 
 public class SeriesTests : Station
@@ -11,7 +9,7 @@ public class SeriesTests : Station
         Films("clip5.mp4", "clip90.mp4", "clip5400.mp4");
         Start();
         Run("wait 1.5", "press O", "wait 0.1", "type RPanel/SeriesName Show", "click RPanel/Create", "wait 0.5");
-        Assert.Equal("s-0", Host.Find("LPanel/Index").GetComponent<TMP_InputField>().text);
+        Assert.Equal("s-0", Field("Index"));
 
         Run("click RPanel/Picks/1", "click Series/Add", "click RPanel/Picks/2", "click Series/Add", "wait 0.1");
         Assert.Equal("Show\r0\r0,2", Data("s-0000.txt"));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -48,6 +49,11 @@ public abstract class Station : IDisposable
     protected static void Run(params string[] lines) => Host.Run(new StringReader(string.Join("\n", lines)), 0.1f);
 
     protected static string Show(string path) => Host.Show(path);
+
+    /// <summary>
+    /// The text in a field of the schedule panel.
+    /// </summary>
+    protected static string Field(string name) => Host.Find("LPanel/" + name).GetComponent<TMP_InputField>().text;
 
     /// <summary>
     /// The start: Program builds the scenes and loads scene 0.
