@@ -110,7 +110,8 @@ public class MenuCanvas : MonoBehaviour
         }
     }
     /// <summary>
-    /// Hands the shared volume control back to the movie slider and silences the music.
+    /// Hands the shared volume control back to the movie slider and silences the music, which is
+    /// still unset if this is disabled before Start has run.
     /// </summary>
     private void OnDisable()
     {
@@ -118,7 +119,10 @@ public class MenuCanvas : MonoBehaviour
         {
             movieVolume.gameObject.SetActive(true);
             elevatorVolume.gameObject.SetActive(false);
-            elevatorMusic.Stop();
+            if (elevatorMusic != null)
+            {
+                elevatorMusic.Stop();
+            }
         }
     }
     /// <summary>

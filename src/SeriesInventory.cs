@@ -70,6 +70,8 @@ public class SeriesInventory : MonoBehaviour
         player.SaveSeriesSchedule();
         player.addShowing.ReloadInventory();
         player.seriesInventory.ReoadInventory();
+        // The removed row's selection is gone, so Remove waits for another episode to be picked.
+        transform.GetChild(1).GetComponent<Button>().interactable = false;
     }
 
     /// <summary>

@@ -202,11 +202,11 @@ public class TVPlayer : TVAbstract
                     }
                     else
                     {
-                        // A due showing of an empty series is removed and counted as started,
-                        // though nothing plays.
+                        // A due showing of an empty series is removed, and the guide stays up
+                        // since nothing plays; the next frame looks for another due showing.
                         d.Remove(dt);
                         tvschedule.ResetContent();
-                        isStarted = true;
+                        return false;
                     }
 
 

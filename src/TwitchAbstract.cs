@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Net.Sockets;
+using System.Net.Security;
 using System.IO;
 using System.Collections;
 
@@ -26,7 +27,7 @@ public abstract class TwitchAbstract : MonoBehaviour
         // Waits five seconds so the JOIN sent in WaitReadStream has time to complete before the
         // greeting is posted to the channel.
         yield return new WaitForSeconds(5);
-        if (client.Connected)
+        if (client != null && client.Connected)
         {
             writer.WriteLine("PRIVMSG #" + roomname + " :" + msg);
             writer.Flush();
@@ -40,7 +41,7 @@ public abstract class TwitchAbstract : MonoBehaviour
     IEnumerator Reconnect()
     {
         yield return new WaitForSeconds(5);
-        if (!client.Connected)
+        if (client == null || !client.Connected)
         {
             StartCoroutine(WaitReadStream(HelloMessage));
         }
@@ -59,10 +60,13 @@ public abstract class TwitchAbstract : MonoBehaviour
             string[] s = File.ReadAllText("auth.txt").Split('@');
             username = s[1];
             roomname = s[2];
-            string[] server = (Environment.GetEnvironmentVariable("TWITCH_IRC") ?? "irc.twitch.tv:6667").Split(':');
+            string[] server = (Environment.GetEnvironmentVariable("TWITCH_IRC") ?? "irc.twitch.tv:6697").Split(':');
             client = new TcpClient(server[0], int.Parse(server[1]));
-            reader = new StreamReader(client.GetStream());
-            writer = new StreamWriter(client.GetStream());
+            // The token goes over TLS, and only to a server whose certificate matches its name.
+            SslStream tls = new SslStream(client.GetStream());
+            tls.AuthenticateAsClient(server[0]);
+            reader = new StreamReader(tls);
+            writer = new StreamWriter(tls);
             writer.WriteLine("PASS oauth:" + s[3]);
             writer.WriteLine("NICK " + s[0]);
             writer.WriteLine("USER " + s[1] + " 8 *:" + s[1]);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 public class TwitchStream : TwitchAbstract
 {
@@ -205,9 +206,9 @@ public class TwitchStream : TwitchAbstract
                 string[] words = message.Split(' ');
                 foreach (string s in words)
                 {
-                    // Accepts the first number in 0..1; the slider is set as well so the UI
-                    // matches the player volume.
-                    if (Single.TryParse(s, out float vol))
+                    // Accepts the first number in 0..1, written with a dot whatever the machine's
+                    // culture; the slider is set as well so the UI matches the player volume.
+                    if (Single.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float vol))
                     {
                         if (vol >= 0 && vol <= 1)
                         {

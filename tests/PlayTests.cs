@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Threading;
 using Xunit;
 
 public class PlayTests : Station
@@ -18,6 +21,21 @@ public class PlayTests : Station
 
         Run("wait 91");
         Assert.EndsWith("clip90.mp4 volume 1 stopped\n", Show("TV"));
+        Assert.StartsWith("Menu audio volume 1 playing\n", Show("Menu"));
+    }
+
+    [Fact]
+    public void ADueShowingOfASeriesLeftWithNoEpisodesKeepsTheGuideUp()
+    {
+        Films("clip5.mp4");
+        Series(0, "Show", 0, 0);
+        DateTime due = DateTime.Now.AddSeconds(3);
+        File.WriteAllText("Movie Data/SeriesSchedule.txt", due.ToBinary() + ",\r");
+        Start();
+        Run("wait 1.5", "press O", "wait 0.1", "click RPanel/Picks/0", "click RPanel/Episodes/0", "wait 0.3", "click Series/Remove", "wait 0.1");
+        Assert.Equal("Show\r0\r", Data("s-0000.txt"));
+        Thread.Sleep(due - DateTime.Now + TimeSpan.FromSeconds(0.1));
+        Run("wait 0.2");
         Assert.StartsWith("Menu audio volume 1 playing\n", Show("Menu"));
     }
 

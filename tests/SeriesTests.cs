@@ -35,12 +35,12 @@ public class SeriesTests : Station
     }
 
     [Fact]
-    public void RemovingTheCurrentLastEpisodeWrapsToTheFirst()
+    public void RemovingAnEpisodeWrapsAPointerPastTheEndAndWaitsForTheNextPick()
     {
         Films("clip5.mp4", "clip90.mp4");
         Series(0, "Show", 1, 0, 1);
         Start();
-        Run("wait 1.5", "press O", "wait 0.1", "click RPanel/Picks/0", "click RPanel/Episodes/1", "wait 0.3", "click Series/Remove", "wait 0.1");
-        Assert.Equal("Show\r0\r0", Data("s-0000.txt"));
+        Run("wait 1.5", "press O", "wait 0.1", "click RPanel/Picks/0", "click RPanel/Episodes/0", "wait 0.3", "click Series/Remove", "wait 0.1", "click Series/Remove", "wait 0.1");
+        Assert.Equal("Show\r0\r1", Data("s-0000.txt"));
     }
 }

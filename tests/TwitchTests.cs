@@ -2,6 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Threading;
 using TwitchIrc;
@@ -24,6 +26,27 @@ public class TwitchTests : Station
         return null;
     }
 
+    /// <summary>
+    /// Signs the viewer in to the channel over TLS; what is said there is heard.
+    /// </summary>
+    StreamWriter Join(TcpClient viewer)
+    {
+        SslStream tls = new SslStream(viewer.GetStream());
+        tls.AuthenticateAsClient("127.0.0.1");
+        StreamReader listen = new StreamReader(tls);
+        new Thread(() =>
+        {
+            try
+            {
+                for (string l; (l = listen.ReadLine()) != null;) heard.Add(l);
+            }
+            catch (IOException) { }
+        }) { IsBackground = true }.Start();
+        StreamWriter say = new StreamWriter(tls) { AutoFlush = true };
+        say.WriteLine("NICK viewer\nJOIN #tv");
+        return say;
+    }
+
     [Fact]
     public void ViewersGetHelpListsAndPlaysAndWaitBetweenCommands()
     {
@@ -35,17 +58,7 @@ public class TwitchTests : Station
         using ChatServer server = new ChatServer(0, TextWriter.Null);
         Environment.SetEnvironmentVariable("TWITCH_IRC", "127.0.0.1:" + server.Port);
         using TcpClient viewer = new TcpClient("127.0.0.1", server.Port);
-        StreamWriter say = new StreamWriter(viewer.GetStream()) { AutoFlush = true };
-        StreamReader listen = new StreamReader(viewer.GetStream());
-        new Thread(() =>
-        {
-            try
-            {
-                for (string l; (l = listen.ReadLine()) != null;) heard.Add(l);
-            }
-            catch (IOException) { }
-        }) { IsBackground = true }.Start();
-        say.WriteLine("NICK viewer\nJOIN #tv");
+        StreamWriter say = Join(viewer);
         Start();
 
         Assert.EndsWith("PRIVMSG #tv :Hello from the TV! Type !help for the commands.", FromBot());
@@ -70,6 +83,24 @@ public class TwitchTests : Station
             Run("wait 0.1");
         }
         Assert.EndsWith("clip90.mp4 volume 1 playing\n", Show("TV"));
+        Environment.SetEnvironmentVariable("TWITCH_IRC", null);
+    }
+
+    [Fact]
+    public void TheBotTriesAgainUntilTheServerIsUp()
+    {
+        File.WriteAllText("auth.txt", "tvbot@owner@tv@x");
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        Environment.SetEnvironmentVariable("TWITCH_IRC", "127.0.0.1:" + port);
+        Start();
+        Run("wait 6");
+        using ChatServer server = new ChatServer(port, TextWriter.Null);
+        using TcpClient viewer = new TcpClient("127.0.0.1", port);
+        Join(viewer);
+        Assert.EndsWith("PRIVMSG #tv :Hello from the TV! Type !help for the commands.", FromBot());
         Environment.SetEnvironmentVariable("TWITCH_IRC", null);
     }
 

@@ -1,10 +1,14 @@
-// Stand-in for Twitch's chat (IRC) server: not Twitch, a small chat server on 127.0.0.1 that takes
-// the lines the chat bot sends and passes channel messages between its clients (see README.md).
+// Stand-in for Twitch's chat (IRC) server: not Twitch, a small chat server over TLS on 127.0.0.1 that
+// takes the lines the chat bot sends and passes channel messages between its clients (see README.md).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 
 namespace TwitchIrc
@@ -20,13 +24,29 @@ namespace TwitchIrc
         readonly TcpListener listener;
         readonly List<Client> clients = new List<Client>();
         readonly TextWriter log;
+        readonly X509Certificate2 certificate, trusted;
 
         /// <summary>
         /// Listens on 127.0.0.1 at the port (0: any free one) and prints what is said to the log.
+        /// Its certificate, for 127.0.0.1 and localhost, is made for this run and trusted by this
+        /// user's .NET programs until Dispose; its key is never written anywhere.
         /// </summary>
         public ChatServer(int port, TextWriter log)
         {
             this.log = log;
+            using ECDsa key = ECDsa.Create();
+            CertificateRequest request = new CertificateRequest("CN=Chat server stand-in", key, HashAlgorithmName.SHA256);
+            SubjectAlternativeNameBuilder names = new SubjectAlternativeNameBuilder();
+            names.AddIpAddress(IPAddress.Loopback);
+            names.AddDnsName("localhost");
+            request.CertificateExtensions.Add(names.Build());
+            certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            trusted = X509CertificateLoader.LoadCertificate(certificate.RawData);
+            using (X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+            {
+                store.Open(OpenFlags.ReadWrite);
+                store.Add(trusted);
+            }
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             new Thread(Accept) { IsBackground = true }.Start();
@@ -36,7 +56,8 @@ namespace TwitchIrc
 
         public static void Main(string[] args)
         {
-            using ChatServer server = new ChatServer(args.Length > 0 ? int.Parse(args[0]) : 6667, Console.Out);
+            using ChatServer server = new ChatServer(args.Length > 0 ? int.Parse(args[0]) : 6697, Console.Out);
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Dispose();
             Console.WriteLine("Chat server on 127.0.0.1:" + server.Port + ". Type NICK TEXT to say TEXT as NICK, or PING.");
             for (string line; (line = Console.ReadLine()) != null;)
             {
@@ -65,11 +86,14 @@ namespace TwitchIrc
 
         void Serve(TcpClient tcp)
         {
-            Client client = new Client { writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true, NewLine = "\r\n" } };
-            lock (clients) clients.Add(client);
+            Client client = new Client();
             try
             {
-                StreamReader reader = new StreamReader(tcp.GetStream());
+                SslStream tls = new SslStream(tcp.GetStream());
+                tls.AuthenticateAsServer(certificate);
+                client.writer = new StreamWriter(tls) { AutoFlush = true, NewLine = "\r\n" };
+                lock (clients) clients.Add(client);
+                StreamReader reader = new StreamReader(tls);
                 for (string line; (line = reader.ReadLine()) != null;)
                 {
                     string[] words = line.Split(' ', 3);
@@ -90,6 +114,7 @@ namespace TwitchIrc
                 }
             }
             catch (IOException) { }
+            catch (AuthenticationException) { }
             lock (clients) clients.Remove(client);
             tcp.Close();
         }
@@ -116,6 +141,12 @@ namespace TwitchIrc
             catch (IOException) { }
         }
 
-        public void Dispose() => listener.Stop();
+        public void Dispose()
+        {
+            listener.Stop();
+            using X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Remove(trusted);
+        }
     }
 }
