@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Security.Authentication;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -57,7 +58,9 @@ namespace TwitchIrc
         public static void Main(string[] args)
         {
             using ChatServer server = new ChatServer(args.Length > 0 ? int.Parse(args[0]) : 6697, Console.Out);
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Dispose();
+            // Ctrl+C or a stop signal ends the program, and Dispose takes the certificate out of the store.
+            using PosixSignalRegistration interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, c => server.Dispose());
+            using PosixSignalRegistration stop = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => server.Dispose());
             Console.WriteLine("Chat server on 127.0.0.1:" + server.Port + ". Type NICK TEXT to say TEXT as NICK, or PING.");
             for (string line; (line = Console.ReadLine()) != null;)
             {
