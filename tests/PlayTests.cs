@@ -29,7 +29,7 @@ public class PlayTests : Station
     {
         Films("clip5.mp4");
         Series(0, "Show", 0, 0);
-        DateTime due = DateTime.Now.AddSeconds(3);
+        DateTime due = DateTime.Now.AddSeconds(5);
         File.WriteAllText("Movie Data/SeriesSchedule.txt", due.ToBinary() + ",\r");
         Start();
         Run("wait 1.5", "press O", "wait 0.1", "click RPanel/Picks/0", "click RPanel/Episodes/0", "wait 0.3", "click Series/Remove", "wait 0.1");
