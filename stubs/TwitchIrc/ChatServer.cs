@@ -25,7 +25,7 @@ namespace TwitchIrc
         readonly TcpListener listener;
         readonly List<Client> clients = new List<Client>();
         readonly TextWriter log;
-        readonly X509Certificate2 certificate, trusted;
+        readonly X509Certificate2 certificate;
 
         /// <summary>
         /// Listens on 127.0.0.1 at the port (0: any free one) and prints what is said to the log.
@@ -42,11 +42,11 @@ namespace TwitchIrc
             names.AddDnsName("localhost");
             request.CertificateExtensions.Add(names.Build());
             certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
-            trusted = X509CertificateLoader.LoadCertificate(certificate.RawData);
             using (X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
                 store.Open(OpenFlags.ReadWrite);
-                store.Add(trusted);
+                // Only the public part goes in: a certificate with its key would be stored with it.
+                store.Add(X509CertificateLoader.LoadCertificate(certificate.RawData));
             }
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
@@ -149,7 +149,7 @@ namespace TwitchIrc
             listener.Stop();
             using X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadWrite);
-            store.Remove(trusted);
+            store.Remove(certificate);
         }
     }
 }
