@@ -120,7 +120,7 @@ public class InventoryTV : TVAbstract
              {
                 // Old listeners are removed first so the dropdown acts only for this movie, and
                 // setting its value below does not move the movie.
-                seriesDropdown.onValueChanged.RemoveAllListeners();;
+                seriesDropdown.onValueChanged.RemoveAllListeners();
                 Debug.Log("movie != movieIndex");
 				List<string> seriesNames = new List<string>();
 				seriesNames.Add("Not in a Series");

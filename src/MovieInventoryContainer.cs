@@ -40,13 +40,10 @@ public class MovieInventoryContainer : MonoBehaviour, IPointerClickHandler
         // one; pressing the current film toggles the glyph by paused state.
         if (tv.movieIndex != movieIndex)
         {
-            int l = 0;
             foreach (GameObject button in playButtons)
             {
                 button.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "►";
                 button.transform.GetChild(0).GetComponent<TextMeshProUGUI>().fontSize = 26;
-
-                l++;
             }
             playButton.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "▐ ▌";
             playButton.transform.GetChild(0).GetComponent<TextMeshProUGUI>().fontSize = 16;

@@ -62,8 +62,7 @@ public class SeriesInventory : MonoBehaviour
 
     public void RemoveMovieFromSeries()
     {
-        int movieIndx = SeriesContainer.selection;
-        player.series[index].seriesMovieIndex.RemoveAt(movieIndx);
+        player.series[index].seriesMovieIndex.RemoveAt(SeriesContainer.selection);
         // Past the end, the current episode wraps round to the first, as TVSeries.Index does.
         if (player.series[index].index >= player.series[index].seriesMovieIndex.Count) player.series[index].index = 0;
         player.SaveSeries(index);

@@ -36,9 +36,8 @@ public class ShowingContainer : MonoBehaviour, IPointerClickHandler
     {
         Image img = transform.gameObject.transform.GetChild(0).GetComponent<Image>();
         Image img1 = transform.gameObject.transform.GetChild(1).GetComponent<Image>();
-        Image t = img1;
         Color newC = new Color(0.27f, 1, 0.2f, 0.43f);
-        t.color = newC;
+        img1.color = newC;
         img.color = newC;
     }
 

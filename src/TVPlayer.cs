@@ -121,7 +121,6 @@ public class TVPlayer : TVAbstract
         movieIndex = 0;
         foreach (List<long> dts in schedule.startTimes)
         {
-            int j = 0;
             foreach (long dt in dts)
             {
                 if (System.DateTime.Now > DateTime.FromBinary(dt))
@@ -151,7 +150,6 @@ public class TVPlayer : TVAbstract
                 {
                     return true;
                 }
-                j++;
             }
 
             if (isStarted)
@@ -264,12 +262,8 @@ public class TVPlayer : TVAbstract
     {
         if (seriesInventory.SeriesNameField.text != "")
         {
-            string s = seriesInventory.SeriesNameField.text;
-            int i = 0;
-            string[] ms = new string[0];
-
             // A new series starts at episode position 0 with no episodes.
-            CreateSeries(s, i, ms);
+            CreateSeries(seriesInventory.SeriesNameField.text, 0, new string[0]);
             SaveSeries();
             SaveSeriesSchedule();
             addShowing.ReloadInventory();

@@ -219,7 +219,6 @@ public class TVSchedule : MonoBehaviour
         {
             // Sorted so ReturnSeriesIndex counts earlier showings against a sorted list.
             d.Sort();
-            int sCount = 0;
             foreach(long dt in d)
             {
                 DateTime time = DateTime.FromBinary(dt);
@@ -268,7 +267,6 @@ public class TVSchedule : MonoBehaviour
                     g.GetComponent<ShowingContainer>().showtime = time.ToBinary();
                     g.GetComponent<ShowingContainer>().series = true;
                     g.GetComponent<ShowingContainer>().showDuration = tvPlayer.movies[tvPlayer.series[j].seriesMovieIndex[mIndex]].duration;
-                    sCount++;
                 }
             }
             j++;
