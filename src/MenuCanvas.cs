@@ -238,8 +238,7 @@ public class MenuCanvas : MonoBehaviour
         else
         {
             transform.GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Series";
-            // Uses the literal 3, which matches rowSize as set in Start.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < rowSize; i++)
             {
                 GameObject obj = null;
                 // With no series no column is made; the else branch below then fills all rows with

@@ -100,14 +100,14 @@ public class MovieContainer : MonoBehaviour, IPointerClickHandler
     {
         TextMeshProUGUI txtField = transform.GetChild(1).GetComponent<TextMeshProUGUI>();
         TextMeshProUGUI txtField1 = transform.GetChild(0).GetComponent<TextMeshProUGUI>();
-        transform.gameObject.transform.GetComponent<Image>().color = new Color(0.6f, 0.0f, 0.2f, 1f);
+        transform.GetComponent<Image>().color = new Color(0.6f, 0.0f, 0.2f, 1f);
         txtField.color = new Color(1, 1, 1, 0.4f);
         txtField1.color = new Color(1, 1, 1, 0.4f);
     }
 
     public void makeUnselected()
     {
-        Image img = transform.gameObject.transform.GetComponent<Image>();
+        Image img = transform.GetComponent<Image>();
         TextMeshProUGUI txtField = transform.GetChild(1).GetComponent<TextMeshProUGUI>();
         TextMeshProUGUI txtField1 = transform.GetChild(0).GetComponent<TextMeshProUGUI>();
 

@@ -95,12 +95,12 @@ public class SeriesContainer : MonoBehaviour, IPointerClickHandler
     }
     public void makeSelected()
     {
-        transform.gameObject.transform.GetComponent<Image>().color = new Color(0, 0.5f, 0.6f, 1f);
+        transform.GetComponent<Image>().color = new Color(0, 0.5f, 0.6f, 1f);
     }
 
     public void makeUnselected()
     {
-        Image img = transform.gameObject.transform.GetComponent<Image>();
+        Image img = transform.GetComponent<Image>();
         if (index % 2 == 0)
         {
             img.color = new Color(1, 1, 1, 0.1f);

@@ -34,8 +34,8 @@ public class ShowingContainer : MonoBehaviour, IPointerClickHandler
 
     public void makeSelected()
     {
-        Image img = transform.gameObject.transform.GetChild(0).GetComponent<Image>();
-        Image img1 = transform.gameObject.transform.GetChild(1).GetComponent<Image>();
+        Image img = transform.GetChild(0).GetComponent<Image>();
+        Image img1 = transform.GetChild(1).GetComponent<Image>();
         Color newC = new Color(0.27f, 1, 0.2f, 0.43f);
         img1.color = newC;
         img.color = newC;
@@ -43,8 +43,8 @@ public class ShowingContainer : MonoBehaviour, IPointerClickHandler
 
     public void makeUnselected()
     {
-        Image img = transform.gameObject.transform.GetChild(0).GetComponent<Image>();
-        Image img1 = transform.gameObject.transform.GetChild(1).GetComponent<Image>();
+        Image img = transform.GetChild(0).GetComponent<Image>();
+        Image img1 = transform.GetChild(1).GetComponent<Image>();
         if (index % 2 == 0)
         {
             img.color = new Color(1, 1, 1, 0.2f);
