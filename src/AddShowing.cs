@@ -48,46 +48,46 @@ public class AddShowing : MonoBehaviour
             GameObject.Destroy(child.gameObject);
         }
         int index = 0;
-        foreach (TVSeries series1 in tv.series)
+        foreach (TVSeries s in tv.series)
         {
-            GameObject movieSeries = Instantiate(movieContainer);
-            TextMeshProUGUI indexText = movieSeries.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
-            TextMeshProUGUI nameText = movieSeries.transform.GetChild(1).GetComponent<TextMeshProUGUI>();
+            GameObject row = Instantiate(movieContainer);
+            TextMeshProUGUI indexText = row.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
+            TextMeshProUGUI nameText = row.transform.GetChild(1).GetComponent<TextMeshProUGUI>();
             
             // Passing false keeps the prefab's local layout instead of its world position, so it
             // fits the UI content.
-            movieSeries.transform.SetParent(content, false);
+            row.transform.SetParent(content, false);
             // The "s-" prefix is what SaveShowing splits on to tell a series from a movie, so the
             // two formats must stay in step.
             indexText.text = "s-" + index;
-            nameText.text = "(ep:" + series1.index + ") " + series1.seriesName;
-            movieSeries.GetComponent<MovieContainer>().index = index;
-            movieSeries.GetComponent<MovieContainer>().movieIndex = index;
-            movieSeries.GetComponent<MovieContainer>().series = true;
+            nameText.text = "(ep:" + s.index + ") " + s.seriesName;
+            row.GetComponent<MovieContainer>().index = index;
+            row.GetComponent<MovieContainer>().movieIndex = index;
+            row.GetComponent<MovieContainer>().series = true;
 
 			index++;
         }
 
-        int index2 = 0;
+        int movieIndex = 0;
         foreach (MovieData movie in tv.movies)
         {
-            if (!tv.MovieInSeries(index2))
+            if (!tv.MovieInSeries(movieIndex))
             {
-                GameObject movieSeries = Instantiate(movieContainer);
-                TextMeshProUGUI indexText = movieSeries.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
-                TextMeshProUGUI nameText = movieSeries.transform.GetChild(1).GetComponent<TextMeshProUGUI>();
+                GameObject row = Instantiate(movieContainer);
+                TextMeshProUGUI indexText = row.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
+                TextMeshProUGUI nameText = row.transform.GetChild(1).GetComponent<TextMeshProUGUI>();
                 
-                movieSeries.transform.SetParent(content, false);
-                indexText.text = index2.ToString();
-                nameText.text = tv.movies[index2].movieName;
+                row.transform.SetParent(content, false);
+                indexText.text = movieIndex.ToString();
+                nameText.text = tv.movies[movieIndex].movieName;
                 // index keeps counting on from the series rows, so it is the row position in the
                 // list, while movieIndex is the position in tv.movies.
-                movieSeries.GetComponent<MovieContainer>().index = index;
-                movieSeries.GetComponent<MovieContainer>().movieIndex = index2;
-                movieSeries.GetComponent<MovieContainer>().series = false;
+                row.GetComponent<MovieContainer>().index = index;
+                row.GetComponent<MovieContainer>().movieIndex = movieIndex;
+                row.GetComponent<MovieContainer>().series = false;
                 index++;
             }
-            index2++;
+            movieIndex++;
         }
         
     }
@@ -115,26 +115,26 @@ public class AddShowing : MonoBehaviour
     public void SaveShowing()
     {
 
-        System.DateTime binaryDate = new System.DateTime(int.Parse(yearField.text),int.Parse(monthField.text),int.Parse(dayField.text),int.Parse(hourField.text),int.Parse(minuteField.text),int.Parse(secondField.text));
+        System.DateTime startTime = new System.DateTime(int.Parse(yearField.text),int.Parse(monthField.text),int.Parse(dayField.text),int.Parse(hourField.text),int.Parse(minuteField.text),int.Parse(secondField.text));
         // A time in the past is moved up to now, so a showing never starts before the moment it is
         // added.
-        if (binaryDate < System.DateTime.Now) binaryDate = System.DateTime.Now;
+        if (startTime < System.DateTime.Now) startTime = System.DateTime.Now;
         string[] indexArray = indexField.text.Split('-');
         if (indexArray.Length > 1)// is series
         {
-            int series1 = int.Parse(indexArray[1]);
+            int seriesIndex = int.Parse(indexArray[1]);
             
             // Picks which episode of the series falls at this time, so the next start can be
             // placed after that episode's length.
-            int curShowing = tv.ReturnSeriesIndex(series1, binaryDate);
-            int movieIndex1 = tv.series[series1].seriesMovieIndex[curShowing];
+            int curShowing = tv.ReturnSeriesIndex(seriesIndex, startTime);
+            int movieIndex = tv.series[seriesIndex].seriesMovieIndex[curShowing];
 			// Moves the fields to the end of this showing, so pressing save again queues the next
 			// one right after it.
-			SetInputDate(binaryDate.AddSeconds(tv.movies[movieIndex1].duration));
+			SetInputDate(startTime.AddSeconds(tv.movies[movieIndex].duration));
 
             // Times are stored as DateTime.ToBinary longs; RemoveShowing matches on that same long
             // value.
-            tv.seriesSchedule.startTimes[series1].Add(binaryDate.ToBinary());
+            tv.seriesSchedule.startTimes[seriesIndex].Add(startTime.ToBinary());
             schedule.ResetContent();
             tv.SaveSeriesSchedule();
         }
@@ -143,9 +143,9 @@ public class AddShowing : MonoBehaviour
 			// An empty index field saves nothing for a movie.
 			if(indexField.text.Length > 0)
 			{
-				int movieIndex1 = int.Parse(indexField.text);
-				SetInputDate(binaryDate.AddSeconds(tv.movies[movieIndex1].duration));
-				tv.schedule.startTimes[movieIndex1].Add(binaryDate.ToBinary());
+				int movieIndex = int.Parse(indexField.text);
+				SetInputDate(startTime.AddSeconds(tv.movies[movieIndex].duration));
+				tv.schedule.startTimes[movieIndex].Add(startTime.ToBinary());
 				schedule.ResetContent();
 				tv.SaveSchedule();
 			}

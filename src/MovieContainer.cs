@@ -28,7 +28,7 @@ public class MovieContainer : MonoBehaviour, IPointerClickHandler
             // Captured before selected is overwritten, so they describe the previous selection.
             bool old = (selected != index);
             bool oldS = selected <= addshowing.tv.series.Count - 1;
-            bool a = (seriesInventory.index < 0);
+            bool noSeriesPicked = (seriesInventory.index < 0);
             bool newS = index <= addshowing.tv.series.Count - 1;
             selected = index;
 
@@ -47,7 +47,7 @@ public class MovieContainer : MonoBehaviour, IPointerClickHandler
                 seriesInventory.index = index;
                 // Reloads the episode list only when switching series or coming from a film row to
                 // a series, so clicking the already loaded series keeps its episode selection.
-                if (old && oldS || (!oldS && newS && (a || index != SeriesContainer.seriesItorator)))
+                if (old && oldS || (!oldS && newS && (noSeriesPicked || index != SeriesContainer.seriesItorator)))
                 {
                     seriesInventory.ReoadInventory();
                     seriesInventory.transform.GetChild(1).GetComponent<Button>().interactable = false;

@@ -57,9 +57,9 @@ public abstract class TwitchAbstract : MonoBehaviour
         {
             StartCoroutine(Reconnect());
             StartCoroutine(Announce(msg));
-            string[] s = File.ReadAllText("auth.txt").Split('@');
-            username = s[1];
-            roomname = s[2];
+            string[] auth = File.ReadAllText("auth.txt").Split('@');
+            username = auth[1];
+            roomname = auth[2];
             string[] server = (Environment.GetEnvironmentVariable("TWITCH_IRC") ?? "irc.twitch.tv:6697").Split(':');
             client = new TcpClient(server[0], int.Parse(server[1]));
             // The token goes over TLS, and only to a server whose certificate matches its name.
@@ -67,10 +67,10 @@ public abstract class TwitchAbstract : MonoBehaviour
             tls.AuthenticateAsClient(server[0]);
             reader = new StreamReader(tls);
             writer = new StreamWriter(tls);
-            writer.WriteLine("PASS oauth:" + s[3]);
-            writer.WriteLine("NICK " + s[0]);
-            writer.WriteLine("USER " + s[1] + " 8 *:" + s[1]);
-            writer.WriteLine("JOIN #" + s[2]);
+            writer.WriteLine("PASS oauth:" + auth[3]);
+            writer.WriteLine("NICK " + auth[0]);
+            writer.WriteLine("USER " + auth[1] + " 8 *:" + auth[1]);
+            writer.WriteLine("JOIN #" + auth[2]);
             writer.Flush();
             StartCoroutine(ReadStream());
         }
